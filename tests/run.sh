@@ -14,14 +14,16 @@ get() { grep -A1 "name=\"$2\"" "$R/$1/values.xml" 2>/dev/null | sed -n 's/.*>\(.
 # set SUBKEY NAME TEXT: changes or adds a value by hand
 set_value() { sed -i "/name=\"$2\"/,+1d; s|<values>|<values>\n<value name=\"$2\"\ntype=\"string\">$3</value>|" "$R/$1/values.xml"; }
 all() { echo "$(get id $1)|$(get begintags $1)|$(get endtags $1)"; }
+# edit: changes the options by hand, Collapse and PromptForTodo to 0 and the text of ID 1
+edit() { sed -i 's|int">1<|int">0<|' "$R/values.xml"; set_value id 1 ".c, .i"; }
+HASKELL=".hs|--BEGIN_STUDENT_CODE|--END_STUDENT_CODE"
 defaults() {
   check "$1 0" "$(all 0)" ".cpp, .cs, .jsl, .h|//BEGIN_STUDENT_CODE|//END_STUDENT_CODE"
   check "$1 1" "$(all 1)" ".c|/*BEGIN_STUDENT_CODE*/|/*END_STUDENT_CODE*/"
   check "$1 2" "$(all 2)" ".vb|&apos;BEGIN_STUDENT_CODE|&apos;END_STUDENT_CODE"
-  check "$1 3" "$(all 3)" ".hs|--BEGIN_STUDENT_CODE|--END_STUDENT_CODE"
+  check "$1 3" "$(all 3)" "$HASKELL"
   check "$1 options" "$(get . Collapse) $(get . PromptForTodo)" "1 1"
 }
-HASKELL=".hs|--BEGIN_STUDENT_CODE|--END_STUDENT_CODE"
 
 # a. install on an empty registry writes the defaults, then haskell
 fresh; install
@@ -30,14 +32,14 @@ check "empty haskell" "$(all haskell)" "$HASKELL"
 
 # b. install over complete options keeps them and only brings haskell back
 fresh; install
-sed -i 's|int">1<|int">0<|' "$R/values.xml"; set_value id 1 ".c, .i"
+edit
 uninstall; install
 check "complete kept" "$(get . Collapse) $(get id 1)" "0 .c, .i"
 check "complete haskell" "$(all haskell)" "$HASKELL"
 
 # c. install over partial options rewrites all from the defaults
 fresh; install
-sed -i 's|int">1<|int">0<|' "$R/values.xml"; set_value id 7 ".x"; set_value id 1 ".c, .i"; rm -r "$R/endtags"
+edit; set_value id 7 ".x"; rm -r "$R/endtags"
 install
 defaults "partial"
 check "partial extra ID" "$(get id 7)" ""
