@@ -21,7 +21,7 @@ defaults() {
   check "$1 0" "$(all 0)" ".cpp, .cs, .jsl, .h|//BEGIN_STUDENT_CODE|//END_STUDENT_CODE"
   check "$1 1" "$(all 1)" ".c|/*BEGIN_STUDENT_CODE*/|/*END_STUDENT_CODE*/"
   check "$1 2" "$(all 2)" ".vb|&apos;BEGIN_STUDENT_CODE|&apos;END_STUDENT_CODE"
-  check "$1 3" "$(all 3)" "$HASKELL"
+  check "$1 3" "$(all 3)" "||"
   check "$1 options" "$(get . Collapse) $(get . PromptForTodo)" "1 1"
 }
 

@@ -33,6 +33,10 @@ namespace CustomAction
 			RegistryKey rkeyExtensionIDs = Registry.CurrentUser.OpenSubKey( s_strRoot + "\\" + s_strIDKey );
 			RegistryKey rkeyBeginTags = Registry.CurrentUser.OpenSubKey( s_strRoot + "\\" + s_strBeginTagsKey );
 			RegistryKey rkeyEndTags = Registry.CurrentUser.OpenSubKey( s_strRoot + "\\" + s_strEndTagsKey );
+			if( root != null ) root.Close();
+			if( rkeyExtensionIDs != null ) rkeyExtensionIDs.Close();
+			if( rkeyBeginTags != null ) rkeyBeginTags.Close();
+			if( rkeyEndTags != null ) rkeyEndTags.Close();
 			
 			if( ( rkeyExtensionIDs != null ) &&
 				( rkeyBeginTags != null ) &&
@@ -177,6 +181,11 @@ namespace CustomAction
 			rkeyExtensionIDs.SetValue( "haskell", ec.Extensions ); 
 			rkeyBeginTags.SetValue( "haskell", ec.BeginComment ); 
 			rkeyEndTags.SetValue( "haskell", ec.EndComment ); 
+			rkeyExtensionIDs.Close();
+			rkeyBeginTags.Close();
+			rkeyEndTags.Close();
+			rkeyRoot.Close();
+			root.Close();
 		}
 		#endregion
 
@@ -207,15 +216,12 @@ namespace CustomAction
 					ExtensionComment cpp  = new ExtensionComment(".cpp, .cs, .jsl, .h", "//BEGIN_STUDENT_CODE", "//END_STUDENT_CODE" );
 					ExtensionComment c    = new ExtensionComment(".c", "/*BEGIN_STUDENT_CODE*/", "/*END_STUDENT_CODE*/" );
 					ExtensionComment vb   = new ExtensionComment(".vb", "'BEGIN_STUDENT_CODE", "'END_STUDENT_CODE" );
-					ExtensionComment has  = new ExtensionComment(".hs", "--BEGIN_STUDENT_CODE", "--END_STUDENT_CODE" );
 					
-					ExtensionComment[] ecArray = new ExtensionComment[] { cpp, c, vb, has };
+					ExtensionComment[] ecArray = new ExtensionComment[] { cpp, c, vb };
 					a = new System.Collections.ArrayList( ecArray );
 				}
 
 				SaveToRegistry( a );
-				// On the fallback path the list already holds a .hs entry under a numeric ID, so
-				// this adds it a second time under the "haskell" name.
 				WriteHaskell( ec );	
 			}
 		}

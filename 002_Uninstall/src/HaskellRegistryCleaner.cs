@@ -25,6 +25,11 @@ namespace Uninstall {
             idKey.DeleteValue("haskell");
             beginTagKey.DeleteValue("haskell");
             endTagKey.DeleteValue("haskell");
+            idKey.Close();
+            beginTagKey.Close();
+            endTagKey.Close();
+            rootWrite.Close();
+            root.Close();
 
             return;
         }
