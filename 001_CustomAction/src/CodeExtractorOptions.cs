@@ -139,11 +139,9 @@ namespace CustomAction
 				rkeyBeginTags	 = root.CreateSubKey( s_strBeginTagsKey );
 				rkeyEndTags		 = root.CreateSubKey( s_strEndTagsKey );
 
-				CodeExtractorOptions c = new CodeExtractorOptions();
-
 				// Both options are reset to 1 every time the defaults are written.
-				root.SetValue( s_strCollapseValue, (int)1 );
-				root.SetValue( s_strPromptForTodoValue, (int)1 );
+				root.SetValue( s_strCollapseValue, 1 );
+				root.SetValue( s_strPromptForTodoValue, 1 );
 				
 				foreach( ExtensionComment ec in array )
 				{
